@@ -179,7 +179,7 @@ public class MainControl : MonoBehaviour {
 		// set RandomCode
 		PlayerPrefs.SetInt ("RandomCode", System.DateTime.Now.Millisecond);
 		// Set API connect
-		PlayerPrefs.SetString ("APIConnect", "http://203.0.113.10/lorletix/");
+		PlayerPrefs.SetString ("APIConnect", Environment.GetEnvironmentVariable ("APIConnect") ?? "http://203.0.113.10/lorletix/");
 		// Set Plat
 		PlayerPrefs.SetString ("Plat", "Android");
 	}
