@@ -69,7 +69,10 @@ public class Host : IDisposable
 	bool bolMessageOpen;
 	string strMessage;
 
-	public Host()
+	/// <summary>
+	/// strDataFile: another seed for the web API stand-in that the host starts.
+	/// </summary>
+	public Host(string strDataFile = null)
 	{
 		Engine.Reset();
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("APIConnect")))
@@ -78,7 +81,7 @@ public class Host : IDisposable
 			probe.Start();
 			int iPort = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			Server = new ApiServer.Server(iPort);
+			Server = new ApiServer.Server(iPort, strDataFile);
 			Server.Start();
 			Environment.SetEnvironmentVariable("APIConnect", Server.BaseUrl);
 		}
@@ -139,6 +142,8 @@ public class Host : IDisposable
 			Thread.Sleep(2);
 		}
 		while (Engine.Busy && clock.Elapsed.TotalSeconds < 20);
+		// Update shows what the last answers changed
+		Engine.Frame();
 	}
 
 	void Command(string line)
@@ -165,7 +170,8 @@ public class Host : IDisposable
 				break;
 			case "show":
 				object shown = strArgs.Contains('.') && !strArgs.Contains('/') ? Resolve(strArgs) : Lookup(strArgs);
-				Show(shown as GameObject ?? ((Component)shown).gameObject, string.Empty);
+				GameObject top = shown as GameObject ?? ((Component)shown).gameObject;
+				Show(top, top.transform.parent == null ? string.Empty : PathOf(top.transform.parent.gameObject) + "/");
 				break;
 			case "wait":
 				Stopwatch clock = Stopwatch.StartNew();
@@ -197,10 +203,11 @@ public class Host : IDisposable
 		string[] parts = words[0].Split('.');
 		if (strTarget.Contains('/') || parts.Length != 2 || !_Parts.ContainsKey(parts[0]))
 		{
-			GameObject go = GameObject.Find(strTarget);
+			// a card that the list keeps hidden until it is scrolled to is tapped as well
+			GameObject go = GameObject.Find(strTarget) ?? Lookup(strTarget);
 			if (go == null)
 			{
-				Engine.Print("nothing active at " + strTarget);
+				Engine.Print("nothing at " + strTarget);
 				return;
 			}
 			button = go.GetComponent<UIButton>();
@@ -263,6 +270,16 @@ public class Host : IDisposable
 		{
 			strLine += " [" + button.normalSprite + "]";
 		}
+		UIPopupList popup = go.GetComponent<UIPopupList>();
+		if (popup != null)
+		{
+			strLine += " {" + popup.value + "} of {" + string.Join(" | ", popup.items) + "}";
+		}
+		UICenterOnChild center = go.transform.parent == null ? null : go.transform.parent.GetComponent<UICenterOnChild>();
+		if (center != null && center.centeredObject == go)
+		{
+			strLine += " (centred)";
+		}
 		if (texture != null && texture.mainTexture != null)
 		{
 			strLine += " <" + texture.mainTexture.name + ">";
@@ -284,7 +301,7 @@ public class Host : IDisposable
 		foreach (KeyValuePair<UILabel, string> pair in labels)
 		{
 			string strOld;
-			if (pair.Key != Control._labMessage && (_Labels.TryGetValue(pair.Key, out strOld) ? strOld != pair.Value : pair.Value != string.Empty))
+			if (pair.Key != Control._labMessage && NGUITools.GetActive(pair.Key.gameObject) && (_Labels.TryGetValue(pair.Key, out strOld) ? strOld != pair.Value : pair.Value != string.Empty))
 			{
 				Engine.Print(PathOf(pair.Key.gameObject) + ": " + Flat(pair.Value));
 			}
@@ -310,10 +327,6 @@ public class Host : IDisposable
 
 	static void CollectLabels(GameObject go, Dictionary<UILabel, string> labels)
 	{
-		if (!go.activeSelf)
-		{
-			return;
-		}
 		UILabel label = go.GetComponent<UILabel>();
 		if (label != null)
 		{
@@ -423,7 +436,7 @@ public class Host : IDisposable
 		}
 		foreach (Component part in _Parts.Values)
 		{
-			foreach (FieldInfo field in part.GetType().GetFields())
+			foreach (FieldInfo field in part.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
 				Wire(part, field, parents);
 			}

@@ -165,10 +165,10 @@ public class Authenticate : MonoBehaviour {
             else
             {
                 _MainControl.SetMessageBox(dat.Msg);
-                _MainControl._BolLoading = false;
             }
         }
 
+        _MainControl._BolLoading = false;
         System.GC.Collect();
     }
     /// <summary>
