@@ -242,58 +242,53 @@ public class CreateMission :MonoBehaviour
 
         foreach (JsonData data in Jn)
         {
-            // The inner loop runs once per entry in _bundleIDList. A mission with no BundleID
-            // therefore gets one card for every entry, and none when the list is empty.
-            for (int j = 0; j < _MainControl._bundleIDList.Count; j++)
+            // A mission with a bundle is shown when that bundle appears in _bundleIDList and the
+            // mission is not kept, a mission with no BundleID always. Kept missions are handled below.
+            if ((_MainControl._bundleIDList.Contains(data.BundleID) && data.MissionKeep == "0") || data.BundleID == null)
             {
-                // A mission with a bundle is shown when that bundle appears in _bundleIDList and
-                // the mission is not kept. Kept missions are handled after this loop.
-                if ((_MainControl._bundleIDList[j].ToString() == data.BundleID && data.MissionKeep == "0") || data.BundleID == null)
+                GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
+                x.name = i + "";
+                x.transform.parent = _Grid.transform;//宣告給格子
+                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Btn").SetActive(false);
+                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
+                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();
+                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
+                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
+                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Tag");
+                Title.text = data.Name;
+                LTitle.text = data.LittleTitle;
+
+                _MissionIdList.Add(data.MissionId);
+                _IconList.Add(data.Icon);
+                _InfoList.Add(data.Info);
+                _LinkList.Add(data.Link);
+                if (data.BundleID == null)
                 {
-                    GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
-                    x.name = i + "";
-                    x.transform.parent = _Grid.transform;//宣告給格子
-                    GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Btn").SetActive(false);
-                    Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
-                    UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();
-                    Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
-                    LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
-                    Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Tag");
-                    Title.text = data.Name;
-                    LTitle.text = data.LittleTitle;
-
-                    _MissionIdList.Add(data.MissionId);
-                    _IconList.Add(data.Icon);
-                    _InfoList.Add(data.Info);
-                    _LinkList.Add(data.Link);
-                    if (data.BundleID == null)
-                    {
-                        _BundleList.Add("");
-                    }
-                    else
-                    {
-                        _BundleList.Add(data.BundleID);
-                    }
-                    _TimedList.Add(new string[2] { data.OnTime, data.OutTime });
-                    x.transform.localScale = new Vector3(1f, 1f, 1f);
-                    EventDelegate.Add(UIBtn.onClick, _MainControl.BtnMissionInfo);
-
-                    if (data.Icon != "")
-                    {
-                        Icon.Replace(data.Icon);
-                    }
-                    if (DateTime.Compare(Convert.ToDateTime(data.OnTime), NowDT) < 0)
-                    {
-                        Tag.SetActive(false);
-                    }
-
-                    if (i > 2)
-                    {
-                        x.SetActive(false);
-                    }
-
-                    i++;
+                    _BundleList.Add("");
                 }
+                else
+                {
+                    _BundleList.Add(data.BundleID);
+                }
+                _TimedList.Add(new string[2] { data.OnTime, data.OutTime });
+                x.transform.localScale = new Vector3(1f, 1f, 1f);
+                EventDelegate.Add(UIBtn.onClick, _MainControl.BtnMissionInfo);
+
+                if (data.Icon != "")
+                {
+                    Icon.Replace(data.Icon);
+                }
+                if (DateTime.Compare(Convert.ToDateTime(data.OnTime), NowDT) < 0)
+                {
+                    Tag.SetActive(false);
+                }
+
+                if (i > 2)
+                {
+                    x.SetActive(false);
+                }
+
+                i++;
             }
             // A kept mission always gets a card, in addition to any card added above.
             if (data.MissionKeep == "1")
