@@ -46,10 +46,9 @@ public class UIScrollView : MonoBehaviour
 	public enum Movement
 	{
 		Horizontal,
-		Vertical,
 	}
 
-	public Movement movement = Movement.Vertical;
+	public Movement movement;
 
 	public void ResetPosition()
 	{
