@@ -203,13 +203,14 @@ public class Host : IDisposable
 		string[] parts = words[0].Split('.');
 		if (strTarget.Contains('/') || parts.Length != 2 || !_Parts.ContainsKey(parts[0]))
 		{
-			// a card that the list keeps hidden until it is scrolled to is tapped as well
 			GameObject go = GameObject.Find(strTarget) ?? Lookup(strTarget);
 			if (go == null)
 			{
 				Engine.Print("nothing at " + strTarget);
 				return;
 			}
+			// a card that the list keeps hidden until it is scrolled to is shown first, as scrolling to it would
+			go.SetActive(true);
 			button = go.GetComponent<UIButton>();
 		}
 		else if (_Parts[parts[0]].GetType().GetField(parts[1]) != null)
@@ -503,7 +504,8 @@ public class Host : IDisposable
 		}
 		else if (typeof(Component).IsAssignableFrom(type) && field.GetValue(part) == null)
 		{
-			field.SetValue(part, Ensure(strPath).AddComponent(type));
+			// a field of the same name in another component gets an object of its own
+			field.SetValue(part, Ensure(strPath == field.Name && Lookup(strPath) != null ? strKey : strPath).AddComponent(type));
 		}
 	}
 }

@@ -136,15 +136,17 @@ public class CreateMission :MonoBehaviour
         foreach (JsonData data in Jn)
         {
             // Each mission with a BundleID starts an install check. Once any has been queued, no
-            // cards are built here and the list is expected to be rebuilt later through SetInfo2.
+            // cards are built here and the list is expected to be built later through SetInfo2.
             if (data.BundleID != null)
             {
                 _MainControl.GoisAppInstalled(data.BundleID);
                 i_BundleCount++;
             }
-            // This guard is checked inside the loop, so cards are built only for missions met
-            // before the first one with a BundleID. If no mission has one, every mission gets a
-            // card.
+        }
+
+        foreach (JsonData data in Jn)
+        {
+            // Cards are built here only when no mission has a BundleID.
             if (i_BundleCount == 0)
             {
                 GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));

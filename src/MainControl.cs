@@ -409,6 +409,7 @@ public class MainControl : MonoBehaviour {
 			BtnBackHome ();
 			break;
 		case "2":
+			strMissionList = "1";
 			_ObjMission.SetActive (true);
 			_CreateMission.Create ("1");
 			_ObjBack.SetActive (true);
@@ -416,6 +417,7 @@ public class MainControl : MonoBehaviour {
 			_BolLoading = true;
 			break;
 		case "3":
+			strGiftList = "1";
 			strQueryCode = "0";
 			_ObjPrizes.SetActive (true);
 			_CreatePrizes.Create ("1");

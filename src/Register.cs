@@ -155,6 +155,7 @@ public class Register : MonoBehaviour {
 				PlayerPrefs.SetString("Name",item.Name);
 				PlayerPrefs.SetString("Point",item.Point);
 				PlayerPrefs.SetString("DragonDiamond",item.DragonDiamond);
+				PlayerPrefs.SetString("DumplingPoint",item.DumplingPoint);
 				PlayerPrefs.SetString("SessionID",item.SessionID);
 				PlayerPrefs.SetString("SMScode","1");
 				_inputSMS.value=string.Empty;

@@ -57,6 +57,7 @@ public class MemberTests : AppTest
 		Assert.Contains("message: 請確認認證碼是否正確", Run("tap MainControl.BtnGoSMS"));
 		Run("tap MainControl.BtnCloseMessageBox", "type Register._inputSMS " + Code());
 		Assert.Contains("_labMemberInfo: 會員名稱：阿明", Run("tap MainControl.BtnGoSMS"));
+		Assert.EndsWith("金粽：0", App._labMemberInfo.text);
 		Assert.True(Shown(App._ObjMemberInLogin) && !Shown(App._ObjMemberSMS));
 		Assert.Equal("1", PlayerPrefs.GetString("SMScode"));
 	}

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class MissionTests : AppTest
@@ -9,11 +12,16 @@ public class MissionTests : AppTest
 	public void TheMissionListKeepsTheAppsNotYetInstalled()
 	{
 		Start();
+		Login();
 		string strOut = Run("tap MainControl.BtnGameMeun 2");
 		Assert.Contains(Cards + "0/Title: 下載龍之谷", strOut);
 		Assert.Contains(Cards + "2/Title: 舊任務", strOut);
-		Assert.Equal("下載三國志", Host.Lookup(Cards + "3/Title").GetComponent<UILabel>().text);
+		Assert.Contains("_labTitle: 下載三國志", Run("tap " + Cards + "3"));
 		Assert.Null(Host.Lookup(Cards + "4"));
+		// list 1 again after list 2 checks the install again
+		Run("tap MainControl.BtnBackHome", "tap MainControl.BtnGoMission 2", "tap MainControl.BtnBackHome", "tap MainControl.BtnGameMeun 2", "tap " + Cards + "0");
+		Assert.Equal("task_01", App.btnMission.normalSprite);
+		Assert.Contains("open https://play.example/dragon", Run("tap MainControl.btnMission"));
 		host.Dispose();
 		Environment.SetEnvironmentVariable("InstalledPackages", "com.example.dragon");
 		Start();
@@ -30,9 +38,17 @@ public class MissionTests : AppTest
 	public void AMissionRewardIsGivenOnceAndAnAppNotInstalledOpensItsLink()
 	{
 		Environment.SetEnvironmentVariable("InstalledPackages", "com.example.dragon");
-		Start();
+		// a mission with no BundleID comes first
+		Start(d =>
+		{
+			JToken fans = d["MissionLists"]["1"][1];
+			fans.Remove();
+			((JArray)d["MissionLists"]["1"]).AddFirst(fans);
+		});
 		Login();
-		Run("tap MainControl.BtnGameMeun 2", "tap " + Cards + "0");
+		Run("tap MainControl.BtnGameMeun 2");
+		Assert.Equal(3, Host.Lookup(Cards.TrimEnd('/')).transform.Cast<Transform>().Count());
+		Run("tap " + Cards + "0");
 		Assert.Contains("message: 恭喜你獲得龍鑽，內容為：龍鑽10顆", Run("tap MainControl.btnMission"));
 		Run("tap MainControl.BtnCloseMessageBox");
 		Assert.Contains("message: 你已領取過此龍鑽，內容為：龍鑽10顆", Run("tap MainControl.btnMission"));

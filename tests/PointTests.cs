@@ -68,6 +68,7 @@ public class PointTests : AppTest
 		Start();
 		Login();
 		Run("tap MainControl.BtnGameMeun 6");
+		Assert.Contains("of {龍之谷 | 三國志}", Run("show TurnPoint._popGameClass"));
 		Assert.Contains("message: 未選擇遊戲", Run("tap MainControl.BtnOpenCloseChoosePoint"));
 		Run("tap MainControl.BtnCloseMessageBox");
 		Assert.Contains("ChooseGameServer/Scroll View/Grid/1/Label: 龍之谷二服", Run("pick TurnPoint._popGameClass 龍之谷"));

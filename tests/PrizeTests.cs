@@ -32,7 +32,7 @@ public class PrizeTests : AppTest
 	public void APrizeDetailShowsItsOptions()
 	{
 		Start();
-		Run("tap MainControl.BtnGameMeun 3");
+		Run("tap MainControl.BtnGameMeun 3", "tap MainControl.BtnPrizesMeun 3", "tap MainControl.BtnBackHome", "tap MainControl.BtnGameMeun 3");
 		Assert.Contains("message: 敬請期待", Run("tap " + Cards + "0"));
 		Run("tap MainControl.BtnCloseMessageBox");
 		Assert.Contains("_labTitle: 金粽兌換", Run("tap " + Cards + "3"));
