@@ -38,8 +38,7 @@ public class CreateActivityInfo : MonoBehaviour
     string strAPIConnect;
     string strJson;
     /// <summary>
-    /// These lists are never cleared in this class, so a second Create appends after the old
-    /// entries and indices no longer line up with fresh clone names.
+    /// These lists are renewed by each SetInfo, so indices line up with the fresh clone names.
     /// </summary>
     public ArrayList _IconList = new ArrayList();
     public ArrayList _InfoList = new ArrayList();
@@ -95,12 +94,21 @@ public class CreateActivityInfo : MonoBehaviour
         UIButton bt;
         WebImage Icon;
         GameObject obj_Tag;
-        System.DateTime _TimeNow;
+        System.DateTime _TimeNow, _OnTime;
         _TimeNow = new System.DateTime();
         // Cut-off for the tag: an event whose OnTime is more than seven days before now loses its
         // tag, unless it is 996 or 999.
         _TimeNow = System.DateTime.Now.AddDays(-7);
         int i = 0;
+        _IconList = new ArrayList();
+        _InfoList = new ArrayList();
+        _FBLinkList = new ArrayList();
+        _LinkList = new ArrayList();
+        _VersionList = new ArrayList();
+        _SizeList = new ArrayList();
+        _ImageList = new List<string[]>();
+        _DownLoadList = new List<string[]>();
+        _TimedList = new List<string[]>();
         JsonData[] _jsondata = JsonFx.Json.JsonReader.Deserialize<JsonData[]>(strJson);
         foreach (JsonData item in _jsondata)
         {
@@ -146,9 +154,9 @@ public class CreateActivityInfo : MonoBehaviour
                 Icon.Replace(item.Icon);
             }
 
-            // Convert.ToDateTime throws on an empty or unparsable OnTime, which stops the rest of
-            // the list from being built.
-            if (System.DateTime.Compare(Convert.ToDateTime(item.OnTime), _TimeNow) < 0 && item.ActivityId != "999" && item.ActivityId != "996")
+            // An empty or unparsable OnTime reads as DateTime.MinValue, as a missing one does.
+            System.DateTime.TryParse(item.OnTime, out _OnTime);
+            if (System.DateTime.Compare(_OnTime, _TimeNow) < 0 && item.ActivityId != "999" && item.ActivityId != "996")
             {
                 obj_Tag.SetActive(false);
             }

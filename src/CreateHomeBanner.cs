@@ -39,8 +39,7 @@ public class CreateHomeBanner : MonoBehaviour {
     /// </summary>
     public int count;
     /// <summary>
-    /// These lists are never cleared, so a repeated Create appends and indices stop matching clone
-    /// names.
+    /// These lists are renewed by each SetInfo, so indices match the clone names.
     /// </summary>
     public ArrayList _NameList = new ArrayList();
     public ArrayList _IconList = new ArrayList();
@@ -91,6 +90,15 @@ public class CreateHomeBanner : MonoBehaviour {
     void SetInfo()
     {
         count = 0;
+        _NameList = new ArrayList();
+        _IconList = new ArrayList();
+        _InfoList = new ArrayList();
+        _FBLinkList = new ArrayList();
+        _LinkList = new ArrayList();
+        _VersionList = new ArrayList();
+        _SizeList = new ArrayList();
+        _ImageList = new List<string[]>();
+        _DownLoadList = new List<string[]>();
         WebImage Icon;
         UIButton bt;
         JsonData[] _jsondata = JsonFx.Json.JsonReader.Deserialize<JsonData[]>(strJson);

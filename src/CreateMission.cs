@@ -115,7 +115,7 @@ public class CreateMission :MonoBehaviour
         UIButton UIBtn;
         WebImage Icon;
         GameObject Tag;
-        DateTime NowDT;
+        DateTime NowDT, OnDT;
 
         // Cards whose start time is earlier than seven days ago lose their "new" tag. For example,
         // if today is the 10th, a mission starting on the 2nd has no tag, while one starting on
@@ -187,9 +187,9 @@ public class CreateMission :MonoBehaviour
                 {
                     Icon.Replace(data.Icon);
                 }
-                // Convert.ToDateTime throws on a null or unparsable OnTime, and that would stop
-                // building the rest of the list.
-                if (DateTime.Compare(Convert.ToDateTime(data.OnTime), NowDT) < 0)
+                // An empty or unparsable OnTime reads as DateTime.MinValue, as a missing one does.
+                DateTime.TryParse(data.OnTime, out OnDT);
+                if (DateTime.Compare(OnDT, NowDT) < 0)
                 {
                     Tag.SetActive(false);
                 }
@@ -233,7 +233,7 @@ public class CreateMission :MonoBehaviour
         UIButton UIBtn;
         WebImage Icon;
         GameObject Tag;
-        DateTime NowDT;
+        DateTime NowDT, OnDT;
 
         NowDT = new DateTime();
         NowDT = System.DateTime.Now.AddDays(-7);
@@ -280,7 +280,8 @@ public class CreateMission :MonoBehaviour
                 {
                     Icon.Replace(data.Icon);
                 }
-                if (DateTime.Compare(Convert.ToDateTime(data.OnTime), NowDT) < 0)
+                DateTime.TryParse(data.OnTime, out OnDT);
+                if (DateTime.Compare(OnDT, NowDT) < 0)
                 {
                     Tag.SetActive(false);
                 }
@@ -327,7 +328,8 @@ public class CreateMission :MonoBehaviour
                 {
                     Icon.Replace(data.Icon);
                 }
-                if (DateTime.Compare(Convert.ToDateTime(data.OnTime), NowDT) < 0)
+                DateTime.TryParse(data.OnTime, out OnDT);
+                if (DateTime.Compare(OnDT, NowDT) < 0)
                 {
                     Tag.SetActive(false);
                 }
@@ -364,7 +366,7 @@ public class CreateMission :MonoBehaviour
         UIButton UIBtn;
         WebImage Icon;
         GameObject Tag;
-        DateTime NowDT;
+        DateTime NowDT, OnDT;
 
         NowDT = new DateTime();
         NowDT = System.DateTime.Now.AddDays(-7);
@@ -407,7 +409,8 @@ public class CreateMission :MonoBehaviour
             {
                 Icon.Replace(data.Icon);
             }
-            if (DateTime.Compare(Convert.ToDateTime(data.OnTime), NowDT) < 0)
+            DateTime.TryParse(data.OnTime, out OnDT);
+            if (DateTime.Compare(OnDT, NowDT) < 0)
             {
                 Tag.SetActive(false);
             }

@@ -77,6 +77,7 @@ public class ProblemService : MonoBehaviour {
 		else
 		{
 			Debug.Log(w.error);
+			_MainControl._BolLoading=false;
 		}
 	}
 	void SetGameServer()

@@ -67,14 +67,15 @@ public class TurnPoint : MonoBehaviour {
     }
 
     /// <summary>
-    /// The ratio comes from the last list entry whose MinPoint is at or below ChoosePoint. With
-    /// tiers [0,1] and [1000,1.2], 1500 points gives 1.2 × 1500 = 1800. _RatioList exists only
-    /// after SetGameServer has run.
+    /// The ratio comes from the chosen server's last list entry whose MinPoint is at or below
+    /// ChoosePoint, and is 0 when there is none. With tiers [0,1] and [1000,1.2], 1500 points gives
+    /// 1.2 × 1500 = 1800. _RatioList exists only after SetGameServer has run.
     /// </summary>
     public void CheckRatioPoint(int ChoosePoint) {
         str_Point = ChoosePoint.ToString();
+        i_Ratio = 0;
         for(int i = 0; i < _RatioList.Count; i++) {
-            if(int.Parse(_RatioList[i][0]) <= ChoosePoint) {
+            if(_RatioList[i][2] == str_GameServerId && int.Parse(_RatioList[i][0]) <= ChoosePoint) {
                 i_Ratio = float.Parse(_RatioList[i][1]);
             }
         }
@@ -243,8 +244,8 @@ public class TurnPoint : MonoBehaviour {
             //宣告 Ratio 物件
             foreach(RatioClass r in d.Ratio) {
                 // Tiers from every server in the response are appended in response order into one
-                // list.
-                _RatioList.Add(new string[] { r.MinPoint, r.Ratio });
+                // list, each with its server's id.
+                _RatioList.Add(new string[] { r.MinPoint, r.Ratio, d.GameServerId });
             }
 
             //伺服器數量加

@@ -10,7 +10,8 @@ public class HomeTests : AppTest
 	[Fact]
 	public void StartUpLoadsBannersThenEventsAndRegistersPush()
 	{
-		string strOut = Start();
+		// an event with no start time is listed with the rest and loses its tag
+		string strOut = Start(d => d["Events"][3]["OnTime"] = "");
 		Assert.Contains("no ad shown", strOut);
 		Assert.Contains(Events + "0/Title: 置頂公告", strOut);
 		Assert.Contains(Events + "1/LittleTitle: 出價最高者得", strOut);
@@ -21,7 +22,7 @@ public class HomeTests : AppTest
 		// 999 is on top, 996 and up are hot, an event over a week old loses its tag, cards past the third wait for the scroll
 		Assert.Equal("top", Host.Lookup(Events + "0/Tag").GetComponent<UISprite>().spriteName);
 		Assert.Equal("hot", Host.Lookup(Events + "2/Tag").GetComponent<UISprite>().spriteName);
-		Assert.False(Host.Lookup(Events + "5/Tag").activeSelf);
+		Assert.False(Host.Lookup(Events + "5/Tag").activeSelf || Host.Lookup(Events + "3/Tag").activeSelf);
 		Assert.False(Host.Lookup(Events + "3").activeSelf);
 		Assert.Equal("push-" + SystemInfo.deviceUniqueIdentifier, PlayerPrefs.GetString("PushRegister"));
 	}

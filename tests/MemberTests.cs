@@ -178,6 +178,9 @@ public class MemberTests : AppTest
 		Assert.Contains("message: 回報成功，會盡快幫您解決問題。", strOut);
 		Assert.Contains("回報遊戲：三國志 / 回報伺服器：三國志一服 / 回報問題類別：儲值問題 / 回報問題描述：點數沒到", strOut);
 		Assert.Equal(string.Empty, App._ProblemService._inputProblemInfo.value);
+		PlayerPrefs.SetString("APIConnect", "http://127.0.0.1:9/lorletix/");
+		Run("pick ProblemService._popGameClass 龍之谷");
+		Assert.False(Shown(App._ObjLoading));
 	}
 
 	[Fact]

@@ -11,7 +11,7 @@ public class MissionTests : AppTest
 	[Fact]
 	public void TheMissionListKeepsTheAppsNotYetInstalled()
 	{
-		Start();
+		Start(d => d["MissionLists"]["1"][1]["OnTime"] = "");
 		Login();
 		string strOut = Run("tap MainControl.BtnGameMeun 2");
 		Assert.Contains(Cards + "0/Title: 下載龍之谷", strOut);

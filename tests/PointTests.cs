@@ -65,7 +65,7 @@ public class PointTests : AppTest
 	[Fact]
 	public void PointsAreTransferredToAGameAccountAtTheServersRatio()
 	{
-		Start();
+		Start(d => d["GameClasses"][1]["Servers"][1]["Ratio"][1]["Ratio"] = "2");
 		Login();
 		Run("tap MainControl.BtnGameMeun 6");
 		Assert.Contains("of {龍之谷 | 三國志}", Run("show TurnPoint._popGameClass"));
