@@ -16,8 +16,6 @@ public class Authenticate : MonoBehaviour {
     string strPhone;
     string strSessionID;
 
-    System.DateTime _datime;
-
     public class JsonData
     {
         public string State;

@@ -94,7 +94,6 @@ public class CreateActivityInfo : MonoBehaviour
         WebImage Icon;
         GameObject obj_Tag;
         System.DateTime _TimeNow, _OnTime;
-        _TimeNow = new System.DateTime();
         // Cut-off for the tag: an event whose OnTime is more than seven days before now loses its
         // tag, unless it is 996 or 999.
         _TimeNow = System.DateTime.Now.AddDays(-7);

@@ -120,7 +120,6 @@ public class CreateMission :MonoBehaviour
         // Cards whose start time is earlier than seven days ago lose their "new" tag. For example,
         // if today is the 10th, a mission starting on the 2nd has no tag, while one starting on
         // the 4th keeps it.
-        NowDT = new DateTime();
         NowDT = System.DateTime.Now.AddDays(-7);
 
         int i = 0;
@@ -235,7 +234,6 @@ public class CreateMission :MonoBehaviour
         GameObject Tag;
         DateTime NowDT, OnDT;
 
-        NowDT = new DateTime();
         NowDT = System.DateTime.Now.AddDays(-7);
 
         int i = 0;
@@ -368,7 +366,6 @@ public class CreateMission :MonoBehaviour
         GameObject Tag;
         DateTime NowDT, OnDT;
 
-        NowDT = new DateTime();
         NowDT = System.DateTime.Now.AddDays(-7);
 
         int i = 0;

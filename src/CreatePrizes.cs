@@ -161,7 +161,6 @@ public class CreatePrizes : MonoBehaviour
         GameObject Tag;
         DateTime NowDT;
 
-        NowDT = new DateTime();
         // The "new" tag is hidden when FinishDate is earlier than seven days ago. For example, if
         // today is the 10th, a prize with a FinishDate of the 1st loses its tag.
         NowDT = System.DateTime.Now.AddDays(-7);

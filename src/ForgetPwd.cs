@@ -78,7 +78,6 @@ public class ForgetPwd : MonoBehaviour {
                 _inputForgetPhone.value = string.Empty;
                 _MainControl.BtnForget();
 
-                _datime = new System.DateTime();
                 _datime = System.DateTime.Now;
 
             }

@@ -13,7 +13,6 @@ public class ProblemService : MonoBehaviour {
 	public ArrayList _GameClassIdList;
 	string strAPIConnect;
 	string strJson;
-	DateTime datime=new DateTime();
 	// Use this for initialization
 	void Start () {
 		GetGameClass();
@@ -181,8 +180,7 @@ public class ProblemService : MonoBehaviour {
 		JsonData[] jsonData=JsonFx.Json.JsonReader.Deserialize<JsonData[]>(strJson);
 		foreach(JsonData item in jsonData)
 		{	
-			datime=item.ProblemDate;
-			strDate=datime.ToString("yyyy/MM/dd    HH點mm分");
+			strDate=item.ProblemDate.ToString("yyyy/MM/dd    HH點mm分");
 			_labQuery.text+="===========================\n回報時間："+strDate+"\n回報遊戲："+item.GameClassName+"\n回報伺服器："+item.GameServerName+"\n回報問題類別："+item.ProblemClass+"\n回報問題描述："+item.ProblemInfo+"\n客服回答："+item.Answer+"\n\n";
 		}
 		_MainControl._BolLoading=false;

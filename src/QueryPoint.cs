@@ -8,7 +8,6 @@ public class QueryPoint : MonoBehaviour {
 	public UILabel labInfo;
 	string strAPIConnect;
 	string strJson;
-	DateTime datime=new DateTime();
 	// Use this for initialization
 	void Start () {
 	
@@ -49,8 +48,7 @@ public class QueryPoint : MonoBehaviour {
 		foreach(JsonData item in jsonData)
 		{
 			intValue++;
-			datime=item.TIME;
-			strDate=datime.ToString("yyyy/MM/dd    HH點mm分");
+			strDate=item.TIME.ToString("yyyy/MM/dd    HH點mm分");
 			labInfo.text+="轉入遊戲："+item.ToGameName+"\n轉入點數："+item.Point+"\n轉入時間："+strDate+"\n===========================\n";
 		}
 		if(intValue==0)

@@ -63,7 +63,6 @@ public class ReSMS : MonoBehaviour {
 			{
 				_MainControl.SetMessageBox(item.Msg);
 				PlayerPrefs.SetString("SessionID",item.SessionID);
-				_datime=new DateTime();
 				_datime=DateTime.Now;
 			}
 			else
