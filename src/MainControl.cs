@@ -329,8 +329,8 @@ public class MainControl : MonoBehaviour {
 	void FixedUpdate() 
 	{
 		//Home		
-		_Rb2dHome.GetComponent<Rigidbody2D>().velocity = new Vector2 (1f * _fSpeed, 0f * 1);
-		_Rb2dMember.GetComponent<Rigidbody2D>().velocity = new Vector2 (1f * _fSpeed, 0f * 1);
+		_Rb2dHome.velocity = new Vector2 (_fSpeed, 0f);
+		_Rb2dMember.velocity = new Vector2 (_fSpeed, 0f);
 	}
 	
 	#region Banner
@@ -896,16 +896,11 @@ public class MainControl : MonoBehaviour {
 		_ObjHomeChildLabDumpling.SetActive (false);
 		_ObjHomeChildLabUrl.SetActive (true);
 		// Drag moblie
-		SpringPanel ScroolViewPanel = _ObjHomeChildScrollView1.GetComponent<SpringPanel>();
-		ScroolViewPanel.enabled = false;
-		SpringPanel ScroolViewMissionPanel = _ObjHomeChildScrollViewMission.GetComponent<SpringPanel>();
-		ScroolViewMissionPanel.enabled = false;
-		SpringPanel ScroolViewBidPanel = _ObjHomeChildScrollViewBid.GetComponent<SpringPanel>();
-		ScroolViewBidPanel.enabled = false;
-		SpringPanel ScroolViewLottoPanel = _ObjHomeChildScrollViewLotto.GetComponent<SpringPanel>();
-		ScroolViewLottoPanel.enabled = false;
-		SpringPanel _ObjHomeChildScrollViewPanel2 = _ObjHomeChildScrollView2.GetComponent<SpringPanel>();
-		_ObjHomeChildScrollViewPanel2.enabled = false;
+		_ObjHomeChildScrollView1.GetComponent<SpringPanel>().enabled = false;
+		_ObjHomeChildScrollViewMission.GetComponent<SpringPanel>().enabled = false;
+		_ObjHomeChildScrollViewBid.GetComponent<SpringPanel>().enabled = false;
+		_ObjHomeChildScrollViewLotto.GetComponent<SpringPanel>().enabled = false;
+		_ObjHomeChildScrollView2.GetComponent<SpringPanel>().enabled = false;
 		_ObjHomeChildScrollView2.transform.localPosition = new Vector3 (0, 0, 0);
 		
 		// NGUITexture = null
