@@ -130,9 +130,9 @@ public class CreateMission :MonoBehaviour
         _MainControl.i_Bundle = 0;
         _MainControl._bundleIDList.Clear();
 
-        JsonData[] Jn = JsonReader.Deserialize<JsonData[]>(strJson);
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
 
-        foreach (JsonData data in Jn)
+        foreach (JsonData data in json)
         {
             // Each mission with a BundleID starts an install check. Once any has been queued, no
             // cards are built here and the list is expected to be built later through SetInfo2.
@@ -143,24 +143,24 @@ public class CreateMission :MonoBehaviour
             }
         }
 
-        foreach (JsonData data in Jn)
+        foreach (JsonData data in json)
         {
             // Cards are built here only when no mission has a BundleID.
             if (i_BundleCount == 0)
             {
-                GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
+                GameObject clone = (GameObject)Instantiate(Resources.Load("ItemList"));
                 // The card's name is its index, which is used both in the Find paths below and to
                 // look up the parallel lists later.
-                x.name = i + "";
-                x.transform.parent = _Grid.transform;//宣告給格子
+                clone.name = i + "";
+                clone.transform.parent = _Grid.transform;//宣告給格子
                 // The Find paths assume this exact scene hierarchy. If a node is renamed, Find
                 // returns null and the following call throws.
-                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Btn").SetActive(false);
-                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
-                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();
-                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
-                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
-                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Tag");
+                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Btn").SetActive(false);
+                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Icon").GetComponent<WebImage>();
+                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name).GetComponent<UIButton>();
+                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Title").GetComponent<UILabel>();
+                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/LittleTitle").GetComponent<UILabel>();
+                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Tag");
                 Title.text = data.Name;
                 LTitle.text = data.LittleTitle;
 
@@ -179,7 +179,7 @@ public class CreateMission :MonoBehaviour
                     _BundleList.Add(data.BundleID);
                 }
                 _TimedList.Add(new string[2] { data.OnTime, data.OutTime });
-                x.transform.localScale = new Vector3(1f, 1f, 1f);
+                clone.transform.localScale = new Vector3(1f, 1f, 1f);
                 EventDelegate.Add(UIBtn.onClick, _MainControl.BtnMissionInfo);
 
                 if (data.Icon != "")
@@ -197,7 +197,7 @@ public class CreateMission :MonoBehaviour
                 // them as the view scrolls.
                 if (i > 2)
                 {
-                    x.SetActive(false);
+                    clone.SetActive(false);
                 }
 
                 i++;
@@ -238,23 +238,23 @@ public class CreateMission :MonoBehaviour
 
         int i = 0;
 
-        JsonData[] Jn = JsonReader.Deserialize<JsonData[]>(strJson);
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
 
-        foreach (JsonData data in Jn)
+        foreach (JsonData data in json)
         {
             // A mission with a bundle is shown when that bundle appears in _bundleIDList and the
             // mission is not kept, a mission with no BundleID always. Kept missions are handled below.
             if ((_MainControl._bundleIDList.Contains(data.BundleID) && data.MissionKeep == "0") || data.BundleID == null)
             {
-                GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
-                x.name = i + "";
-                x.transform.parent = _Grid.transform;//宣告給格子
-                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Btn").SetActive(false);
-                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
-                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();
-                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
-                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
-                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Tag");
+                GameObject clone = (GameObject)Instantiate(Resources.Load("ItemList"));
+                clone.name = i + "";
+                clone.transform.parent = _Grid.transform;//宣告給格子
+                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Btn").SetActive(false);
+                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Icon").GetComponent<WebImage>();
+                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name).GetComponent<UIButton>();
+                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Title").GetComponent<UILabel>();
+                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/LittleTitle").GetComponent<UILabel>();
+                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Tag");
                 Title.text = data.Name;
                 LTitle.text = data.LittleTitle;
 
@@ -271,7 +271,7 @@ public class CreateMission :MonoBehaviour
                     _BundleList.Add(data.BundleID);
                 }
                 _TimedList.Add(new string[2] { data.OnTime, data.OutTime });
-                x.transform.localScale = new Vector3(1f, 1f, 1f);
+                clone.transform.localScale = new Vector3(1f, 1f, 1f);
                 EventDelegate.Add(UIBtn.onClick, _MainControl.BtnMissionInfo);
 
                 if (data.Icon != "")
@@ -286,7 +286,7 @@ public class CreateMission :MonoBehaviour
 
                 if (i > 2)
                 {
-                    x.SetActive(false);
+                    clone.SetActive(false);
                 }
 
                 i++;
@@ -294,15 +294,15 @@ public class CreateMission :MonoBehaviour
             // A kept mission always gets a card, in addition to any card added above.
             if (data.MissionKeep == "1")
             {
-                GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
-                x.name = i + "";
-                x.transform.parent = _Grid.transform;//宣告給格子
-                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Btn").SetActive(false);
-                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
-                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();
-                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
-                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
-                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Tag");
+                GameObject clone = (GameObject)Instantiate(Resources.Load("ItemList"));
+                clone.name = i + "";
+                clone.transform.parent = _Grid.transform;//宣告給格子
+                GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Btn").SetActive(false);
+                Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Icon").GetComponent<WebImage>();
+                UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name).GetComponent<UIButton>();
+                Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Title").GetComponent<UILabel>();
+                LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/LittleTitle").GetComponent<UILabel>();
+                Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Tag");
                 Title.text = data.Name;
                 LTitle.text = data.LittleTitle;
 
@@ -319,7 +319,7 @@ public class CreateMission :MonoBehaviour
                     _BundleList.Add(data.BundleID);
                 }
                 _TimedList.Add(new string[2] { data.OnTime, data.OutTime });
-                x.transform.localScale = new Vector3(1f, 1f, 1f);
+                clone.transform.localScale = new Vector3(1f, 1f, 1f);
                 EventDelegate.Add(UIBtn.onClick, _MainControl.BtnMissionInfo);
 
                 if (data.Icon != "")
@@ -334,7 +334,7 @@ public class CreateMission :MonoBehaviour
 
                 if (i > 2)
                 {
-                    x.SetActive(false);
+                    clone.SetActive(false);
                 }
 
                 i++;
@@ -370,19 +370,19 @@ public class CreateMission :MonoBehaviour
 
         int i = 0;
 
-        JsonData[] Jn = JsonReader.Deserialize<JsonData[]>(strJson);
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
 
-        foreach (JsonData data in Jn)
+        foreach (JsonData data in json)
         {
-            GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
-            x.name = i + "";
-            x.transform.parent = _Grid.transform;//宣告給格子
-            GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Btn").SetActive(false);
-            Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
-            UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();
-            Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
-            LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
-            Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + x.name + "/Tag");
+            GameObject clone = (GameObject)Instantiate(Resources.Load("ItemList"));
+            clone.name = i + "";
+            clone.transform.parent = _Grid.transform;//宣告給格子
+            GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Btn").SetActive(false);
+            Icon = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Icon").GetComponent<WebImage>();
+            UIBtn = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name).GetComponent<UIButton>();
+            Title = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Title").GetComponent<UILabel>();
+            LTitle = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/LittleTitle").GetComponent<UILabel>();
+            Tag = GameObject.Find("MissionList/CenterInfo/MissionItem/Scroll View/Grid/" + clone.name + "/Tag");
             Title.text = data.Name;
             LTitle.text = data.LittleTitle;
 
@@ -399,7 +399,7 @@ public class CreateMission :MonoBehaviour
                 _BundleList.Add(data.BundleID);
             }
             _TimedList.Add(new string[2] { data.OnTime, data.OutTime });
-            x.transform.localScale = new Vector3(1f, 1f, 1f);
+            clone.transform.localScale = new Vector3(1f, 1f, 1f);
             EventDelegate.Add(UIBtn.onClick, _MainControl.BtnMissionInfo);
 
             if (data.Icon != "")
@@ -414,7 +414,7 @@ public class CreateMission :MonoBehaviour
 
             if (i > 2)
             {
-                x.SetActive(false);
+                clone.SetActive(false);
             }
 
             i++;
@@ -464,9 +464,9 @@ public class CreateMission :MonoBehaviour
     /// </summary>
     void GetKeep()
     {
-        JsonData[] Jn = JsonReader.Deserialize<JsonData[]>(strJson);
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
 
-        foreach (JsonData data in Jn)
+        foreach (JsonData data in json)
         {
             // MissionUrl is called once for each reply entry whose State is "1", so a reply with
             // several such entries opens it more than once.

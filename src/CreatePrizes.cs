@@ -167,21 +167,21 @@ public class CreatePrizes : MonoBehaviour
 
         int i = 0;
 
-        JsonData[] Jn = JsonReader.Deserialize<JsonData[]>(strJson);
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
 
-        foreach (JsonData data in Jn)
+        foreach (JsonData data in json)
         {
-            GameObject x = (GameObject)Instantiate(Resources.Load("ItemList"));
-            x.name = i + "";
-            x.transform.parent = _Grid.transform;//宣告給格子
-            Icon = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/Icon").GetComponent<WebImage>();
-            UIBtn = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name).GetComponent<UIButton>();//UIButton
-            UIBtn2 = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/Btn").GetComponent<UIButton>();//UIButton
-            Title = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/Title").GetComponent<UILabel>();
-            LTitle = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/LittleTitle").GetComponent<UILabel>();
-            NeedPoint = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/NeedPoint").GetComponent<UILabel>();
-            Tag = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/Tag");
-            LastCount = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + x.name + "/LastCount").GetComponent<UILabel>();
+            GameObject clone = (GameObject)Instantiate(Resources.Load("ItemList"));
+            clone.name = i + "";
+            clone.transform.parent = _Grid.transform;//宣告給格子
+            Icon = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/Icon").GetComponent<WebImage>();
+            UIBtn = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name).GetComponent<UIButton>();//UIButton
+            UIBtn2 = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/Btn").GetComponent<UIButton>();//UIButton
+            Title = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/Title").GetComponent<UILabel>();
+            LTitle = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/LittleTitle").GetComponent<UILabel>();
+            NeedPoint = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/NeedPoint").GetComponent<UILabel>();
+            Tag = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/Tag");
+            LastCount = GameObject.Find("Prizes/CenterInfo/GameItem/Scroll View/Grid/" + clone.name + "/LastCount").GetComponent<UILabel>();
             Title.text = data.Name;
             LTitle.text = data.LittleTitle;
             NeedPoint.text = "龍鑽需求：" + data.GiftNeedDiamond;
@@ -228,7 +228,7 @@ public class CreatePrizes : MonoBehaviour
                 Icon.OnDestroy();
             }
 
-            x.transform.localScale = new Vector3(1f, 1f, 1f);
+            clone.transform.localScale = new Vector3(1f, 1f, 1f);
 
             // GiftId "0" marks a card with info only: its claim button is hidden and its cost is
             // cleared.
@@ -239,7 +239,7 @@ public class CreatePrizes : MonoBehaviour
                 EventDelegate.Add(UIBtn2.onClick, _MainControl.BtnGetGift);
                 // The claim button takes the card's index as its name, so the click handler can
                 // find the matching list entry.
-                UIBtn2.name = x.name;//設成大格子的名子，為方便讀取
+                UIBtn2.name = clone.name;//設成大格子的名子，為方便讀取
             }
             else
             {

@@ -27,7 +27,7 @@ public class Lotto : MonoBehaviour {
 
         if (strID != string.Empty)
         {
-            if (IsRepeat())
+            if (IsNotRepeat())
             {
                 _MainControl._BolLoading = true;
                 SendLotto(strID);
@@ -117,7 +117,7 @@ public class Lotto : MonoBehaviour {
     /// true沒重複
     /// </summary>
     /// <returns></returns>
-    bool IsRepeat() {
+    bool IsNotRepeat() {
         string strNumber;
 
         int boxRepeat;

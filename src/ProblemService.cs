@@ -98,7 +98,7 @@ public class ProblemService : MonoBehaviour {
 	{
 		_MainControl._BolLoading=true;
 		strAPIConnect=PlayerPrefs.GetString("APIConnect");
-		string strName=PlayerPrefs.GetString("ID");
+		string strID=PlayerPrefs.GetString("ID");
 		string strPhone=PlayerPrefs.GetString("Phone");
 		string strEmail=PlayerPrefs.GetString("Email");
 		string strGameServer=_popGameServer.value;
@@ -107,7 +107,7 @@ public class ProblemService : MonoBehaviour {
 		string strProblemInfo=_inputProblemInfo.value;
 		WWWForm form=new WWWForm();
 		form.AddField("DeviceID",SystemInfo.deviceUniqueIdentifier);
-		form.AddField("Name",strName);
+		form.AddField("Name",strID);
 		form.AddField("Email",strEmail);
 		form.AddField("Phone",strPhone);
 		form.AddField("GameClassName",strGameClass);

@@ -56,7 +56,7 @@ public class TurnPoint : MonoBehaviour {
     public List<string[]> _RatioList;
     string strAPIConnect, strJson;
     public string str_GameClassId, str_GameServerId, str_Account, str_Point;
-    private float i_Ratio;
+    private float f_Ratio;
 
     void Start() {
 
@@ -73,13 +73,13 @@ public class TurnPoint : MonoBehaviour {
     /// </summary>
     public void CheckRatioPoint(int ChoosePoint) {
         str_Point = ChoosePoint.ToString();
-        i_Ratio = 0;
+        f_Ratio = 0;
         for(int i = 0; i < _RatioList.Count; i++) {
             if(_RatioList[i][2] == str_GameServerId && int.Parse(_RatioList[i][0]) <= ChoosePoint) {
-                i_Ratio = float.Parse(_RatioList[i][1]);
+                f_Ratio = float.Parse(_RatioList[i][1]);
             }
         }
-        _labPointRatio.text = "轉入該遊戲中的點數為\n" + i_Ratio * ChoosePoint + "";
+        _labPointRatio.text = "轉入該遊戲中的點數為\n" + f_Ratio * ChoosePoint + "";
     }
 
     #region GetGameClass
@@ -143,11 +143,11 @@ public class TurnPoint : MonoBehaviour {
         _APIList = new ArrayList();
         _ImgTeachList = new ArrayList();
 
-        JsonData[] downloads = JsonReader.Deserialize<JsonData[]>(strJson);
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
         // Id, API, image and popup item lists are filled together and must stay index-aligned,
         // because selections map popup index back to id. Entries with GameClassId "0" are left out
         // of all of them.
-        foreach(JsonData d in downloads) {
+        foreach(JsonData d in json) {
             // 0 不顯示
             if(d.GameClassId != "0") {
                 //  抓取JSON的物件放入 List
@@ -220,8 +220,8 @@ public class TurnPoint : MonoBehaviour {
         UILabel label;
         UIButton button;
         int i = 0;
-        JsonData[] downloads = JsonReader.Deserialize<JsonData[]>(strJson);
-        foreach(JsonData d in downloads) {
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
+        foreach(JsonData d in json) {
             //  抓取JSON的物件放入 List
             _GameServerIdList.Add(d.GameServerId);
 
@@ -337,8 +337,8 @@ public class TurnPoint : MonoBehaviour {
     void SetSelectAccount() {
 
         _GameAccountIdList = new ArrayList();
-        JsonData[] downloads = JsonReader.Deserialize<JsonData[]>(strJson);
-        foreach(JsonData d in downloads) {
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
+        foreach(JsonData d in json) {
             _popGameAccount.items.Add(d.Name);
             _GameAccountIdList.Add(d.Account);
         }
@@ -361,7 +361,7 @@ public class TurnPoint : MonoBehaviour {
 
     public void BtnCheck() {
         //  取得 ID
-        string i_ID = PlayerPrefs.GetString("ID");
+        string strID = PlayerPrefs.GetString("ID");
 		
 		// str_Point is set only by CheckRatioPoint, so a transfer needs a point choice after the
 		// server was picked.
@@ -370,7 +370,7 @@ public class TurnPoint : MonoBehaviour {
 		}
 		else {
 		
-			if(i_ID == string.Empty) {
+			if(strID == string.Empty) {
 				_MainControl.SetMessageBox("請先登入會員");
 			}
 			else {
@@ -407,8 +407,8 @@ public class TurnPoint : MonoBehaviour {
 
     void SetTurn() {
         // The server's Msg is shown whatever State is, and _BolStoragePoint is raised either way.
-        JsonData[] downloads = JsonReader.Deserialize<JsonData[]>(strJson);
-        foreach(JsonData d in downloads) {
+        JsonData[] json = JsonReader.Deserialize<JsonData[]>(strJson);
+        foreach(JsonData d in json) {
             if(d.State == "1") {
                 _MainControl.SetMessageBox(d.Msg);
             } else {
