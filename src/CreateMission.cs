@@ -193,7 +193,7 @@ public class CreateMission :MonoBehaviour
                     Tag.SetActive(false);
                 }
 
-                // Only the first four cards (i = 0 to 3) start active, and UIWrapContent recycles
+                // Only the first three cards (i = 0 to 2) start active, and UIWrapContent recycles
                 // them as the view scrolls.
                 if (i > 2)
                 {
