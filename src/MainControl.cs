@@ -147,6 +147,7 @@ public class MainControl : MonoBehaviour {
 		public const string PlusInteger = @"^[0-9]*[1-9][0-9]*$";
 	}
 	
+	private DateTime dt1 = new DateTime();
 	private string strFBUrl;
 	private string strUrl;
 	private string strGooglePlay;
@@ -1346,9 +1347,10 @@ public class MainControl : MonoBehaviour {
 		if (strID != string.Empty)
 		{
 			_BolStoragePoint = true;
+			dt1 = DateTime.Now;
 			string strPoint = UIButton.current.name;
 			// get TransactionId = strPoint + time + (AccountId)
-			string TransactionId = strPoint + DateTime.Now.ToString ("yyyyMMddhhmmsstt") + strID;
+			string TransactionId = strPoint + dt1.ToString ("yyyyMMddhhmmsstt") + strID;
 			// go pay by storege
 			_MyCard_SDK_Plugin.MakeTransaction (TransactionId, strPoint, "行動龍" + strPoint + "點", "1");
 		}
